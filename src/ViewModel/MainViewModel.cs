@@ -386,6 +386,10 @@ namespace WmpCreator.ViewModel
         public void InitSerialKey()
         {
             var helper = new ActivationHelper();
+            if (!helper.ValidateSavedSerialKey())
+            {
+                InitSerialKeyForm();
+            }
         }
 
         /// <summary>
