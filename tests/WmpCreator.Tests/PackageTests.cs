@@ -23,6 +23,7 @@ namespace WmpCreator.Tests
             saved.Channels.Add(Track("voix.mp3", 1));
             saved.Channels.Add(Track("basse.mp3", 2));
             saved.ClicDecChannels.Add(Track("clic.mp3", 1));
+            saved.ClicDecChannels.Add(Track("decompte.mp3", 2));
             saved.ValidateChannels();
             var serializer = new XmlSerializer(typeof(Song));
             var xml = new StringWriter();
@@ -36,7 +37,8 @@ namespace WmpCreator.Tests
             Assert.Equal(new[] { "voix", "basse" }, opened.Channels.Select(c => c.Name));
             Assert.Equal(new[] { 1, 2 }, opened.Channels.Select(c => c.Order));
             Assert.Equal("extrait" + Path.DirectorySeparatorChar + "basse.mp3", opened.Channels[1].FilePath);
-            Assert.Equal("extrait" + Path.DirectorySeparatorChar + "clic.mp3", opened.ClicDecChannels.Single().FilePath);
+            Assert.Equal(new[] { "clic", "decompte" }, opened.ClicDecChannels.Select(c => c.Name));
+            Assert.Equal("extrait" + Path.DirectorySeparatorChar + "decompte.mp3", opened.ClicDecChannels[1].FilePath);
         }
 
         [Fact]
