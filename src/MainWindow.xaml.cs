@@ -24,8 +24,9 @@ namespace WmpCreator
         {
             InitializeComponent();
             // The Closing handler named in the XAML is attached inside InitializeComponent, so it
-            // runs before this one on every close attempt.
-            this.Closing += (s, e) => ViewModel.ViewModelLocator.Cleanup();
+            // runs before this one on every close attempt, and a close cancelled there is not
+            // cleaned up.
+            this.Closing += (s, e) => { if (!e.Cancel) ViewModel.ViewModelLocator.Cleanup(); };
         }
 
         private void Window_Closing_1(object sender, CancelEventArgs e)

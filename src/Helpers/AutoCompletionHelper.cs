@@ -39,9 +39,11 @@ namespace WmpCreator.Helpers
         public AutoCompletion GetAutoCompletionFromExternalFile(string fileName)
         {
             XmlSerializer xmlSerializer = new XmlSerializer(typeof(AutoCompletion));
-            StreamReader reader = new StreamReader(fileName);
-            AutoCompletion autocompletion = (AutoCompletion)xmlSerializer.Deserialize(reader);
-            reader.Close();
+            AutoCompletion autocompletion;
+            using (StreamReader reader = new StreamReader(fileName))
+            {
+                autocompletion = (AutoCompletion)xmlSerializer.Deserialize(reader);
+            }
 
             return autocompletion;
         }
@@ -109,7 +111,7 @@ namespace WmpCreator.Helpers
         public void ExportFile(AutoCompletion autocompletion, string fileDestination)
         {
             SaveFile(autocompletion);
-            File.Copy(filePath, fileDestination);
+            File.Copy(filePath, fileDestination, true);
         }
         #endregion
     }

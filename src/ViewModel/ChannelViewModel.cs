@@ -116,8 +116,8 @@ namespace WmpCreator.ViewModel
         {
             // Reads the file size from disk on every get, so the result follows the file, not the
             // model. Divides by 1000, not 1024, and truncates: 1,999 bytes gives 1. No change
-            // notification is raised here.
-            get { return (new FileInfo(this.FilePath).Length) / 1000; }
+            // notification is raised here. No path or a missing file gives 0.
+            get { return File.Exists(this.FilePath) ? (new FileInfo(this.FilePath).Length) / 1000 : 0; }
         }
 
         #endregion

@@ -83,7 +83,7 @@ namespace WmpCreator.ViewModel
             set
             {
                 selectedChannels = value;
-                RaisePropertyChanged("Song");
+                RaisePropertyChanged("SelectedChannels");
             }
         }
 
@@ -97,7 +97,7 @@ namespace WmpCreator.ViewModel
             set
             {
                 selectedClicDecChannels = value;
-                RaisePropertyChanged("Song");
+                RaisePropertyChanged("SelectedClicDecChannels");
             }
         }
 
@@ -506,7 +506,9 @@ namespace WmpCreator.ViewModel
 
         private void SetClicDecOrderUp()
         {
-            foreach (var channel in SelectedClicDecChannels)
+            // The selected track furthest along goes first, so no move swaps two selected tracks
+            // and undoes another.
+            foreach (var channel in SelectedClicDecChannels.OrderByDescending(c => c.Order))
             {
                 // Order is 1-based while Move takes 0-based indexes. For example, Order 2 moves
                 // from index 1 to index 2.
@@ -521,7 +523,7 @@ namespace WmpCreator.ViewModel
 
         private void SetClicDecOrderDown()
         {
-            foreach (var channel in SelectedClicDecChannels)
+            foreach (var channel in SelectedClicDecChannels.OrderBy(c => c.Order))
             {
                 var currentIndex = channel.Order - 1;
                 var nextIndex = currentIndex - 1;
@@ -674,7 +676,7 @@ namespace WmpCreator.ViewModel
 
         private void SetOrderUp()
         {
-            foreach (var channel in SelectedChannels)
+            foreach (var channel in SelectedChannels.OrderByDescending(c => c.Order))
             {
                 var currentIndex = channel.Order - 1;
                 var nextIndex = currentIndex + 1;
@@ -685,7 +687,7 @@ namespace WmpCreator.ViewModel
 
         private void SetOrderDown()
         {
-            foreach(var channel in SelectedChannels)
+            foreach(var channel in SelectedChannels.OrderBy(c => c.Order))
             {
                 var currentIndex = channel.Order-1;
                 var nextIndex = currentIndex - 1;
@@ -824,9 +826,11 @@ namespace WmpCreator.ViewModel
                 XmlSerializer serializer = new XmlSerializer(typeof(MultitrackPlayer.Model.Song));
                 // This relies on DoSaveSong storing the configuration as "config.xml" at the
                 // package root, next to the audio files.
-                StreamReader reader = new StreamReader(App.AppDataTempFolder + "config.xml");
-                var song = (MultitrackPlayer.Model.Song)serializer.Deserialize(reader);
-                reader.Close();
+                MultitrackPlayer.Model.Song song;
+                using (StreamReader reader = new StreamReader(App.AppDataTempFolder + "config.xml"))
+                {
+                    song = (MultitrackPlayer.Model.Song)serializer.Deserialize(reader);
+                }
                 // The view model gets the temp folder so the bare file names stored in the
                 // configuration can be resolved against the extracted files.
                 Song = new SongViewModel(song, App.AppDataTempFolder);
@@ -915,6 +919,9 @@ namespace WmpCreator.ViewModel
             {
                 // Null makes the Song getter create a new empty song on the next read.
                 this.Song = null;
+                // The new song has no package yet, so saving on the current file cannot overwrite
+                // the one opened before.
+                CurrentSongFile = null;
             }
         }
         #endregion

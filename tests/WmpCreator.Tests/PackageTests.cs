@@ -71,6 +71,8 @@ namespace WmpCreator.Tests
             {
                 File.Delete(file);
             }
+            // A track whose file was moved or deleted has no size, and reading it does not throw.
+            Assert.Equal(0, Track(file, 1).Weight);
         }
     }
 }
