@@ -52,7 +52,7 @@ namespace WmpCreator
                 // case-sensitive, so a file ending in ".MT16" is ignored.
                 if (Path.GetExtension(files[0]).Equals(".mt16"))
                 {
-                    ((MainViewModel)this.DataContext).DoDopenSong(files[0]);
+                    ((MainViewModel)this.DataContext).DoOpenSong(files[0]);
                 }
             }
         }

@@ -795,11 +795,11 @@ namespace WmpCreator.ViewModel
             var result = dialog.ShowDialog();
             if (result.HasValue && result.Value)
             {
-                DoDopenSong(dialog.FileName);
+                DoOpenSong(dialog.FileName);
             }
         }
 
-        public void DoDopenSong(string fileName)
+        public void DoOpenSong(string fileName)
         {
             // Setting the field to null makes the Song getter build a fresh empty SongViewModel,
             // so nothing from the previous song survives if the read below fails.

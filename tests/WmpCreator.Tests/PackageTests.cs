@@ -29,7 +29,7 @@ namespace WmpCreator.Tests
             var xml = new StringWriter();
             serializer.Serialize(xml, saved.Song);
 
-            // As DoDopenSong does: read back, then resolve the names against the extraction folder.
+            // As DoOpenSong does: read back, then resolve the names against the extraction folder.
             var song = (Song)serializer.Deserialize(new StringReader(xml.ToString()));
             var opened = new SongViewModel(song, "extrait" + Path.DirectorySeparatorChar);
 
