@@ -271,11 +271,11 @@ namespace WmpCreator
                 // control that has keyboard focus.
                 if (!clicDecListViewFocused)
 	            {
-		            ((MainViewModel)this.DataContext).DeleteButtonChannelCommand.Execute(null);
+		            ((MainViewModel)this.DataContext).DeleteChannelButtonCommand.Execute(null);
 	            }
                 else
                 {
-                    ((MainViewModel)this.DataContext).DeleteClicDecButtonChannelCommand.Execute(null);
+                    ((MainViewModel)this.DataContext).DeleteClicDecChannelButtonCommand.Execute(null);
                 }
                 
             }

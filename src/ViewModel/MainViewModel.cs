@@ -173,7 +173,7 @@ namespace WmpCreator.ViewModel
         }
 
         private RelayCommand deleteChannelButtonCommand;
-        public RelayCommand DeleteButtonChannelCommand
+        public RelayCommand DeleteChannelButtonCommand
         {
             get
             {
@@ -225,7 +225,7 @@ namespace WmpCreator.ViewModel
         }
 
         private RelayCommand deleteClicDecChannelButtonCommand;
-        public RelayCommand DeleteClicDecButtonChannelCommand
+        public RelayCommand DeleteClicDecChannelButtonCommand
         {
             get
             {
