@@ -29,7 +29,7 @@ namespace WmpCreator
             this.Closing += (s, e) => { if (!e.Cancel) ViewModel.ViewModelLocator.Cleanup(); };
         }
 
-        private void Window_Closing_1(object sender, CancelEventArgs e)
+        private void Window_Closing(object sender, CancelEventArgs e)
         {
             // Answering No cancels the close, which keeps the window open whether the close came
             // from the title bar or from the Quitter menu item.
@@ -43,7 +43,7 @@ namespace WmpCreator
             }
         }
 
-        private void Window_Drop_1(object sender, DragEventArgs e)
+        private void Window_Drop(object sender, DragEventArgs e)
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
@@ -68,7 +68,7 @@ namespace WmpCreator
         /// </summary>
         bool clicDecListViewFocused = false;
 
-        private void ListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void MainListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             clicDecListViewFocused = false;
 
@@ -83,7 +83,7 @@ namespace WmpCreator
             }
         }
 
-        private void ListView_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
+        private void ClicDecListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             clicDecListViewFocused = true;
 
@@ -98,7 +98,7 @@ namespace WmpCreator
             }
         }
 
-        private void ListView_Drop(object sender, DragEventArgs e)
+        private void MainListView_Drop(object sender, DragEventArgs e)
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
@@ -173,7 +173,7 @@ namespace WmpCreator
                 return;
             }
             // The data object carries the view model's selection collection under a custom format
-            // that only ListView_Drop recognises.
+            // that only MainListView_Drop recognises.
             DataObject dragData = new DataObject("mainListViewChannels", channelViewModels);
             DragDrop.DoDragDrop(MainListView, dragData, DragDropEffects.Move);
         }
@@ -192,7 +192,7 @@ namespace WmpCreator
         }
 
 
-        private void ListView_Drop_1(object sender, DragEventArgs e)
+        private void ClicDecListView_Drop(object sender, DragEventArgs e)
         {
             if (e.Data.GetDataPresent(DataFormats.FileDrop))
             {
@@ -214,7 +214,7 @@ namespace WmpCreator
                     var destinationOrder = destinationChannel.Order;
                     var firstSourceOrder = sourceChannels.Min(c => c.Order);
 
-                    // Same stepping as in ListView_Drop, using the ClicDec order commands.
+                    // Same stepping as in MainListView_Drop, using the ClicDec order commands.
                     var diffOrder = destinationOrder - firstSourceOrder;
 
                     for (int i = 0; i < Math.Abs(diffOrder); i++)
@@ -287,7 +287,7 @@ namespace WmpCreator
         /// The ComboBox bindings are OneWay, so typed text only reaches Song when the box loses
         /// focus. Each handler below follows the same rule.
         /// </summary>
-        private void ComboBox_LostFocus(object sender, RoutedEventArgs e)
+        private void TitleTextBox_LostFocus(object sender, RoutedEventArgs e)
         {
             ((MainViewModel)this.DataContext).Song.Title = this.TitleTextBox.Text;
         }
@@ -347,7 +347,7 @@ namespace WmpCreator
             ((MainViewModel)this.DataContext).Song.ISRC = this.ISRCTextBox.Text;
         }
 
-        private void MenuItem_Click(object sender, RoutedEventArgs e)
+        private void QuitMenuItem_Click(object sender, RoutedEventArgs e)
         {
             // Close raises Closing, so quitting from the menu also asks for confirmation.
             this.Close();
