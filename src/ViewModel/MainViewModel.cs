@@ -824,8 +824,8 @@ namespace WmpCreator.ViewModel
                 zip.ExtractAll(App.AppDataTempFolder);
                 //config.deserialize
                 XmlSerializer serializer = new XmlSerializer(typeof(MultitrackPlayer.Model.Song));
-                // This relies on DoSaveSong storing the configuration under tempConfigFileName at the
-                // package root, next to the audio files.
+                // This relies on DoSaveSong storing the configuration under tempConfigFileName at
+                // the package root, next to the audio files.
                 MultitrackPlayer.Model.Song song;
                 using (StreamReader reader = new StreamReader(App.AppDataTempFolder + tempConfigFileName))
                 {
